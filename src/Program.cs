@@ -702,6 +702,6 @@ namespace EvroLin
     }
     static class Constants
     {
-        public const String url_esig = "https://www.signature-service.example/app-esig-download.php";
+        public static readonly String url_esig = Environment.GetEnvironmentVariable("ESIG_URL") ?? "https://www.signature-service.example/app-esig-download.php";
     }
 }
