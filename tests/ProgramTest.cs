@@ -15,8 +15,8 @@ using Xunit;
 
 namespace EvroLin.Tests
 {
-    // Each test runs against the stand-in service, in an empty signature folder, and puts back
-    // the registry keys it may write.
+    // Each test runs against the stand-in service, in an empty signature folder, without the
+    // registry keys it may write; it puts them back as it found them.
     public abstract class ProgramTest : IDisposable
     {
         protected const string Settings = @"HKEY_CURRENT_USER\Software\selrevia.com";
@@ -48,6 +48,10 @@ namespace EvroLin.Tests
 
         protected ProgramTest()
         {
+            foreach (SavedKey key in saved)
+            {
+                key.Delete();
+            }
             if (Directory.Exists(Signatures))
             {
                 Directory.Delete(Signatures, true);
@@ -161,9 +165,14 @@ namespace EvroLin.Tests
             }
         }
 
-        public void Restore()
+        public void Delete()
         {
             root.DeleteSubKeyTree(path, false);
+        }
+
+        public void Restore()
+        {
+            Delete();
             Write();
         }
 
