@@ -152,8 +152,14 @@ namespace EvroLin
             // If we miss an update through not being started or problem / computer off etc.
             // Run each update again in 24 hours to prevent emails carrying out of date signatures.
             aTimer.Enabled = false;
-            ProcessEsigs();
-            aTimer.Enabled = true;
+            try
+            {
+                ProcessEsigs();
+            }
+            finally
+            {
+                aTimer.Enabled = true;
+            }
         }
 
         public static string GetEsigHTML(string ceid)
@@ -244,26 +250,28 @@ namespace EvroLin
             // has no ceids key. GetCustomerSelectedEsigs then skips validation.
             if (ceid_cookie != "")
             {
-                var client = new WebClient();
-                NameValueCollection parms = new NameValueCollection();
-                parms.Add("ceid_cookie", ceid_cookie);
-                byte[] responseArray;
-                try
+                using (var client = new WebClient())
                 {
-                    responseArray = client.UploadValues(Constants.url_esig + "?action=getceids", "POST", parms);
-                }
-                catch (System.Net.WebException)
-                {
-                    return ceidsArray;
-                }
-                string text = System.Text.Encoding.UTF8.GetString(responseArray);
-                NameValueCollection qscoll = ParseNameValueString(text);
-                String ceids = qscoll["ceids"];
-                string[] txtceids = null;
-                if (ceids != null)
-                {
-                    txtceids = ceids.Split(',');
-                    ceidsArray = txtceids;
+                    NameValueCollection parms = new NameValueCollection();
+                    parms.Add("ceid_cookie", ceid_cookie);
+                    byte[] responseArray;
+                    try
+                    {
+                        responseArray = client.UploadValues(Constants.url_esig + "?action=getceids", "POST", parms);
+                    }
+                    catch (System.Net.WebException)
+                    {
+                        return ceidsArray;
+                    }
+                    string text = System.Text.Encoding.UTF8.GetString(responseArray);
+                    NameValueCollection qscoll = ParseNameValueString(text);
+                    String ceids = qscoll["ceids"];
+                    string[] txtceids = null;
+                    if (ceids != null)
+                    {
+                        txtceids = ceids.Split(',');
+                        ceidsArray = txtceids;
+                    }
                 }
             }
             return ceidsArray;
@@ -299,10 +307,10 @@ namespace EvroLin
 
                     foreach (string file in files)
                     {
-                        // The whole path is uppercased, so the extracted id is uppercase and must
-                        // equal the ceid exactly as it is stored. For example "SyteNix-ab1.HTM"
-                        // yields "AB1", which does not match "ab1". Deleting by the uppercased
-                        // path still works because Windows file names are case-insensitive.
+                        // The whole path is uppercased, so the extracted id is compared with each
+                        // ceid uppercased. For example "SyteNix-ab1.HTM" yields "AB1", which
+                        // matches "ab1". Deleting by the uppercased path still works because
+                        // Windows file names are case-insensitive.
                         string path_HTM = file.ToUpper();
                         string path_file = Path.GetFileName(path_HTM);
                         string path_TXT = path_HTM.Replace(".HTM", ".TXT");
@@ -311,7 +319,7 @@ namespace EvroLin
 
                         // Any SyteNix HTM whose id is not in the current list is deleted,
                         // together with its TXT partner if one exists.
-                        if (Array.IndexOf(ceidsArray, filename) < 0)
+                        if (!Array.Exists(ceidsArray, s => s.ToUpper() == filename))
                         {
                             File.Delete(path_HTM);
                             if (File.Exists(path_TXT))
@@ -432,6 +440,7 @@ namespace EvroLin
             }
 
             string strVersion = (string)clsRoot.GetValue(null);
+            clsRoot.Close();
             if (string.IsNullOrEmpty(strVersion)) { strVersion = ""; }
             // "Outlook.Application.16" becomes 16. Any value that is not a number returns 0.
             strVersion = strVersion.Replace("Outlook.Application.", "");
@@ -455,6 +464,7 @@ namespace EvroLin
             if (defaultKey != null)
             {
                 default_profile = (string)defaultKey.GetValue("DefaultProfile");
+                defaultKey.Close();
             }
             // When no DefaultProfile is recorded, the profile named "Outlook" is used.
             if (string.IsNullOrEmpty(default_profile)) { default_profile = "Outlook"; }
@@ -528,8 +538,9 @@ namespace EvroLin
                     keyGetEmail.SetValue("New Signature", Encoding.Unicode.GetBytes(new_signature_value), RegistryValueKind.Binary);
                     keyGetEmail.SetValue("Reply-Forward Signature", Encoding.Unicode.GetBytes(new_signature_value), RegistryValueKind.Binary);
                 }
-
+                keyGetEmail.Close();
             }
+            keyEmail.Close();
 
             // Store new selection
             Registry.SetValue(reg_keyName, "DEFAULT", esigname);

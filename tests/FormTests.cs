@@ -53,14 +53,14 @@ namespace EvroLin.Tests
         public void SaveInstallsTheTickedSignaturesAndSetsTheDefault()
         {
             Program.SetCustomerLoginID(LogIn("anna", "anna-pass"));
-            Program.SetCustomerSelectedEsigs("SUPPORT");
-            File.WriteAllText(Signatures + "SyteNix-SUPPORT.HTM", "old");
+            Program.SetCustomerSelectedEsigs("support");
+            File.WriteAllText(Signatures + "SyteNix-support.HTM", "old");
             Registry.CurrentUser.CreateSubKey(OldProfile + @"\00000002").Close();
             var form = Program.formesig = new EsigSelectForm();
             form.Show();
             var list = Field<CheckedListBox>(form, "checkedListBoxEsigs");
-            Assert.Equal(new[] { "2024", "SALES", "SUPPORT" }, list.Items.Cast<string>());
-            Assert.Equal(new[] { "SUPPORT" }, list.CheckedItems.Cast<string>());
+            Assert.Equal(new[] { "2024", "SALES", "support" }, list.Items.Cast<string>());
+            Assert.Equal(new[] { "support" }, list.CheckedItems.Cast<string>());
             list.SetItemChecked(0, true);
             list.SetItemChecked(1, true);
             list.SetItemChecked(2, false);

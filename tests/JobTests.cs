@@ -10,14 +10,15 @@ namespace EvroLin.Tests
         public void SyncWritesTheSelectionAndRemovesTheRest()
         {
             Program.SetCustomerLoginID(LogIn("anna", "anna-pass"));
-            Program.SetCustomerSelectedEsigs("SALES,GONE");
+            Program.SetCustomerSelectedEsigs("SALES,support,GONE");
             File.WriteAllText(Signatures + "SyteNix-GONE.HTM", "old");
             File.WriteAllText(Signatures + "SyteNix-GONE.TXT", "old");
-            File.WriteAllText(Signatures + "SyteNix-SUPPORT.HTM", "old");
+            File.WriteAllText(Signatures + "SyteNix-2024.HTM", "old");
 
             Program.ProcessEsigs();
 
-            Assert.Equal(new[] { "SyteNix-SALES.HTM", "SyteNix-SALES.TXT" }, SignatureFiles());
+            // Ids are kept whatever their case, though the file names are compared upper-cased.
+            Assert.Equal(new[] { "SyteNix-SALES.HTM", "SyteNix-SALES.TXT", "SyteNix-support.HTM", "SyteNix-support.TXT" }, SignatureFiles());
             Assert.StartsWith("<p style=\"font-family: Arial\">", File.ReadAllText(Signatures + "SyteNix-SALES.HTM"));
             Assert.Equal("Anna Berg\r\nSales & Marketing\r\nExample Trading Ltd", File.ReadAllText(Signatures + "SyteNix-SALES.TXT"));
         }

@@ -21,9 +21,9 @@ namespace EvroLin.Tests
         {
             Program.SetCustomerLoginID(LogIn("anna", "anna-pass"));
 
-            Program.SetCustomerSelectedEsigs("SUPPORT,GONE,2024");
-            Assert.Equal("SUPPORT,2024", Program.GetCustomerSelectedEsigs());
-            Assert.Equal("SUPPORT,GONE,2024", Program.GetCustomerSelectedEsigs(false));
+            Program.SetCustomerSelectedEsigs("support,GONE,2024");
+            Assert.Equal("support,2024", Program.GetCustomerSelectedEsigs());
+            Assert.Equal("support,GONE,2024", Program.GetCustomerSelectedEsigs(false));
 
             // No id left: the stored string stands, and the service serves none of it.
             Program.SetCustomerSelectedEsigs("GONE");
