@@ -266,11 +266,9 @@ namespace EvroLin
                     string text = System.Text.Encoding.UTF8.GetString(responseArray);
                     NameValueCollection qscoll = ParseNameValueString(text);
                     String ceids = qscoll["ceids"];
-                    string[] txtceids = null;
                     if (ceids != null)
                     {
-                        txtceids = ceids.Split(',');
-                        ceidsArray = txtceids;
+                        ceidsArray = ceids.Split(',');
                     }
                 }
             }
@@ -553,8 +551,7 @@ namespace EvroLin
             NameValueCollection data =
               new NameValueCollection();
 
-            string cleaned = input;
-            string[] pairs = cleaned.Split(new char[] { '&' });
+            string[] pairs = input.Split(new char[] { '&' });
             foreach (string pair in pairs)
             {
                 // Splitting on '=' keeps only the text between the first and second '='. For
