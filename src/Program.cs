@@ -38,7 +38,7 @@ namespace EvroLin
             string appGUID =
                 ((GuidAttribute)Assembly.GetExecutingAssembly().
                     GetCustomAttributes(typeof(GuidAttribute), false).
-                        GetValue(0)).Value.ToString();
+                        GetValue(0)).Value;
 
             // Need a place to store a return value in Mutex() constructor call
             var mutex = new Mutex(true, appGUID, out boolIsNew);
