@@ -4,7 +4,7 @@ using Xunit;
 
 namespace EvroLin.Tests
 {
-    public class JobTests : ProgramTest
+    public class StartupTests : ProgramTest
     {
         [Fact]
         public void SyncWritesTheSelectionAndRemovesTheRest()
